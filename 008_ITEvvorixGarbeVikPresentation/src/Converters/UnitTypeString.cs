@@ -23,17 +23,17 @@ namespace IT.Evvorix.GarbeVik.Presentation.Converters
             // TryParse on the digit string accepts any integer, even one with no named member, so
             // an unnamed value reaches the default branch and throws. Only failed parsing falls
             // back to None.
-            UnitTypeEnum unit = UnitTypeEnum.None;
+            UnitTypeEnum unit = UnitTypeEnum.Unknown;
             Enum.TryParse<UnitTypeEnum>(value.ToString(), out unit);
             switch (unit)
             {
-                case UnitTypeEnum.Celcius:
+                case UnitTypeEnum.Celsius:
                     return GuiResources.celsius;
                 case UnitTypeEnum.Fahrenheit:
                     return GuiResources.fahrenheit;
-                case UnitTypeEnum.Volt:
+                case UnitTypeEnum.Voltage:
                     return GuiResources.voltage;
-                case UnitTypeEnum.None:
+                case UnitTypeEnum.Unknown:
                     return string.Empty;
                 default:
                     throw new NotImplementedException();

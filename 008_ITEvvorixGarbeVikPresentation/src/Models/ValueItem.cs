@@ -120,7 +120,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.Models {
         /// <summary>
         ///     Initializes a new instance of the <see cref="ValueItem" /> class.
         /// </summary>
-        public ValueItem(int sensorId, bool hasDecimals = false, UnitTypeEnum unit = UnitTypeEnum.NONE)
+        public ValueItem(int sensorId, bool hasDecimals = false, UnitTypeEnum unit = UnitTypeEnum.Unknown)
         {
             UnitType = unit;
             HasDecimals = hasDecimals;

@@ -504,10 +504,10 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                         switch ((int)floatVal)
                         {
                             case 0:
-                                unitType = UnitTypeEnum.DegreesCelsius;
+                                unitType = UnitTypeEnum.Celsius;
                                 break;
                             case 1:
-                                unitType = UnitTypeEnum.DegreesFahrenheit;
+                                unitType = UnitTypeEnum.Fahrenheit;
                                 break;
                         }
                         foreach (var item in Items)

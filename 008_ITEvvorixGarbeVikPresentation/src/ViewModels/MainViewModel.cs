@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using PellaVia.Portable.Support.Events;
-using IT.Evvorix.GarbeVik.Business.BusyIndicator;
 using IT.Evvorix.GarbeVik.Business.Services;
 using IT.Evvorix.GarbeVik.Presentation.Resources;
 using MvvmCross.Core.ViewModels;
@@ -9,6 +8,7 @@ using Portable.Text;
 using Nito.AsyncEx;
 using System.Windows.Input;
 using IT.Evvorix.GarbeVik.Business.Extensions;
+using Plugin.BLE;
 using Plugin.BLE.Abstractions.Contracts;
 using IT.Evvorix.GarbeVik.Business.Enums;
 using IT.Evvorix.GarbeVik.Business.Extensions;
@@ -16,7 +16,6 @@ using Acr.UserDialogs;
 using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.EventArgs;
 using IT.Evvorix.GarbeVik.PlatOne.Entities;
-using IT.Evvorix.GarbeVik.Business.Services.Http;
 
 namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
 {

@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using IT.Evvorix.GarbeVik.Business.Services;
-using IT.Evvorix.GarbeVik.Business.BusyIndicator;
 using MvvmCross.Core.ViewModels;
 using IT.Evvorix.GarbeVik.Business.Extensions;
 using IT.Evvorix.GarbeVik.Presentation.Resources;

@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using PellaVia.Portable.Support.Events;
-using IT.Evvorix.GarbeVik.Business.BusyIndicator;
 using IT.Evvorix.GarbeVik.Business.Enums;
 using IT.Evvorix.GarbeVik.Business.Services;
 using IT.Evvorix.GarbeVik.Presentation.Extensions;
@@ -86,10 +85,10 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
         /// unit.
         /// </summary>
         List<ValueItem> _sensorValues = new List<ValueItem>() {
-            new ValueItem(103,true, UnitTypeEnum.Temperature),
-            new ValueItem(120,true, UnitTypeEnum.Temperature),
-            new ValueItem(104,true, UnitTypeEnum.Temperature),
-            new ValueItem(105,false, UnitTypeEnum.Other)
+            new ValueItem(103,true, UnitTypeEnum.Unknown),
+            new ValueItem(120,true, UnitTypeEnum.Unknown),
+            new ValueItem(104,true, UnitTypeEnum.Unknown),
+            new ValueItem(105,false, UnitTypeEnum.Voltage)
         };
         public List<ValueItem> SensorValues
         {
@@ -168,24 +167,24 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                         EvaporatorChecked = (value != 0);
                         break;
                     case 133: //Unit of measure
-                        UnitTypeEnum unit = UnitTypeEnum.Temperature;
+                        UnitTypeEnum unit = UnitTypeEnum.Unknown;
                         int unitCode = (int)value;
                         // Unit code 0 is Fahrenheit and 1 Celsius; any other code falls back to
                         // the generic temperature unit.
                         switch (unitCode)
                         {
                             case 0:
-                                unit = UnitTypeEnum.TemperatureFahrenheit;
+                                unit = UnitTypeEnum.Fahrenheit;
                                 break;
                             case 1:
-                                unit = UnitTypeEnum.TemperatureCelsius;
+                                unit = UnitTypeEnum.Celsius;
                                 break;
                         }
                         foreach (var tmp in SensorValues)
                         {
                             // Only temperature items are switched, so the Other item keeps its
                             // unit whatever the device reports.
-                            if(tmp.UnitType != UnitTypeEnum.Other)
+                            if(tmp.UnitType != UnitTypeEnum.Voltage)
                                 tmp.UnitType = unit;
                         }
                         break; 
