@@ -3,6 +3,7 @@
 using System;
 using System.Threading;
 using MQTTnet;
+using MQTTnet.Formatter;
 using MQTTnet.Protocol;
 using uPLibrary.Networking.M2Mqtt.Messages;
 
@@ -26,6 +27,7 @@ namespace uPLibrary.Networking.M2Mqtt
         {
             _options = new MqttClientOptionsBuilder()
                 .WithTcpServer(brokerHostName, brokerPort)
+                .WithProtocolVersion(MqttProtocolVersion.V311)
                 .WithTlsOptions(o => o.UseTls(secure));
         }
 

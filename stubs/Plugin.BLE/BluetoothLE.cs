@@ -87,7 +87,8 @@ namespace Plugin.BLE
 
     public class Adapter : IAdapter
     {
-        private readonly List<Device> _devices;
+        /// <summary>Every controller of the data file.</summary>
+        public List<Device> Devices { get; }
         private int _scan;
 
         public int ScanTimeout { get; set; } = 10000;
@@ -102,7 +103,7 @@ namespace Plugin.BLE
 
         public Adapter(List<Device> devices)
         {
-            _devices = devices;
+            Devices = devices;
         }
 
         /// <summary>
@@ -114,7 +115,7 @@ namespace Plugin.BLE
             var scan = ++_scan;
             IsScanning = true;
             DiscoveredDevices.Clear();
-            foreach (var device in _devices.Where(d => serviceUuids == null || d.Data.Services.Intersect(serviceUuids).Any()))
+            foreach (var device in Devices.Where(d => serviceUuids == null || d.Data.Services.Intersect(serviceUuids).Any()))
             {
                 DiscoveredDevices.Add(device);
                 DeviceDiscovered?.Invoke(this, new DeviceEventArgs { Device = device });

@@ -137,6 +137,8 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			var enumerator = collection.GetEnumerator() as MsgPackCollectionEnumerator;
 
 			int count = 0;
+			// Counted afresh for each pass, since the bytes of the last pass are already removed.
+			_totChunksReceived = 0;
 			while (enumerator.MoveNext() && !_receivedLast)
 			{
 				// An empty record marks the end of the history.
