@@ -17,6 +17,7 @@ using Plugin.BLE;
 using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Xunit;
+using static GarbeVik.Tests.TestEnv;
 
 namespace GarbeVik.Tests
 {
@@ -25,8 +26,6 @@ namespace GarbeVik.Tests
     /// </summary>
     public class ScreenTests
     {
-        public static Task Run(ICommand command, object parameter = null) => ((dynamic)command).ExecuteAsync(parameter);
-
         [Fact]
         public async Task Dashboard_SaysWhetherHistoryWaitsAndShowsDiscovery()
         {

@@ -78,6 +78,11 @@ namespace GarbeVik.Tests
         public int Port => 1883;
         public bool UseSsl => false;
 
+        /// <summary>
+        /// Runs an MvvmCross async command and waits for its end.
+        /// </summary>
+        public static Task Run(System.Windows.Input.ICommand command, object parameter = null) => ((dynamic)command).ExecuteAsync(parameter);
+
         public static async Task Eventually(Func<bool> condition, int seconds = 10)
         {
             for (int i = 0; i < seconds * 20 && !condition(); i++)
