@@ -182,7 +182,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                         }
                         foreach (var tmp in SensorValues)
                         {
-                            // Only temperature items are switched, so the Other item keeps its
+                            // Only temperature items are switched, so the Voltage item keeps its
                             // unit whatever the device reports.
                             if(tmp.UnitType != UnitTypeEnum.Voltage)
                                 tmp.UnitType = unit;
