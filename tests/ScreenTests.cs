@@ -123,6 +123,10 @@ namespace GarbeVik.Tests
             await env.Adapter.ConnectToDeviceAync(env.Device("GV2002"));
             await env.Adapter.DisconnectDeviceAsync(env.Device("GV2002"));
             Assert.Equal(DeviceState.Connected, main.DeviceStatus);
+            await env.Adapter.DisconnectDeviceAsync(env.Device("GV1001"));
+            Assert.Equal(DeviceState.Disconnected, main.DeviceStatus);
+            await Run(main.ConnectCommand);
+            Assert.Equal(DeviceState.Connected, main.DeviceStatus);
 
             await Run(main.DisconnectCommand);
             Assert.Equal(new[] { typeof(DiscoveryViewModel) }, env.Shown);

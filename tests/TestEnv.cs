@@ -56,11 +56,13 @@ namespace GarbeVik.Tests
 
         /// <summary>
         /// As the app gets there: the dashboard lists the history files (which makes HISTORY5), then
-        /// discovery connects the device and initializes the link.
+        /// discovery scans, connects the device and initializes the link.
         /// </summary>
         public async Task<IFluidService> ConnectAsync(string serial)
         {
             await Resolve<IHistoryStorageService>().GetHistoryFilesAsync();
+            await Adapter.StartScanningForDevicesAsync(new[] { Controller.TIO_SERVICE_UUID });
+            await Adapter.StopScanningForDevicesAsync();
             await Adapter.ConnectToDeviceAync(Device(serial));
             var fluid = Resolve<IFluidService>();
             await fluid.InitializeAsync(Device(serial));
