@@ -27,9 +27,27 @@ namespace GarbeVik.Tests
     public class ScreenTests
     {
         [Fact]
+        public async Task ConsoleHost_StartsTheAppAndRunsTypedCommands()
+        {
+            using var env = new TestEnv();
+            var input = Console.In;
+            Console.SetIn(new StringReader("ShowDiscoveryCommand\nStartScanCommand\nNoSuchCommand\n"));
+            await IT.Evvorix.GarbeVik.ConsoleHost.Program.Main(new string[0]);
+            Console.SetIn(input);
+            Assert.Contains("== DashboardViewModel\n[DashboardViewModel]\n  HasHistoryFiles = False", env.Output);
+            Assert.Contains("> StartScanCommand\n[DiscoveryViewModel]\n  ScanInProgress = True", env.Output);
+            Assert.Contains("    3. Id=6a1f0003-0000-4000-8000-0000000a3003, Name=TIO-3003, State=Disconnected", env.Output);
+            Assert.Contains("commands: StartScanCommand, StopScanCommand, SelectItemCommand", env.Output);
+        }
+
+        [Fact]
         public async Task Dashboard_SaysWhetherHistoryWaitsAndShowsDiscovery()
         {
             using var env = new TestEnv();
+            env.Resolve<IMvxAppStart>().Start();
+            Assert.Equal(new[] { typeof(DashboardViewModel) }, env.Shown);
+            Assert.Same(env.Resolve<IFluidService>(), env.Resolve<IContext>());
+            env.Shown.Clear();
             var dashboard = env.Construct<DashboardViewModel>();
             dashboard.Start();
             Assert.False(dashboard.HasHistoryFiles);
