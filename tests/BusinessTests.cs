@@ -141,6 +141,23 @@ namespace GarbeVik.Tests
         }
 
         [Fact]
+        public async Task DownloadHistory_OfAnEmptyHistoryClosesItsFile()
+        {
+            using var env = new TestEnv();
+            env.Device("GV1001").Data.History.Clear();
+            var fluid = await env.ConnectAsync("GV1001");
+            await fluid.DownloadHistoryAsync();
+            Assert.False(env.Resolve<IHistoryStorageService>().IsHistoryFileOpen);
+            Assert.Empty(File.ReadAllLines(Path.Combine(env.Storage, "HISTORY5", "GV1001")));
+
+            await fluid.DeInitializeAsync();
+            await env.Adapter.ConnectToDeviceAync(env.Device("GV2002"));
+            await fluid.InitializeAsync(env.Device("GV2002"));
+            await fluid.DownloadHistoryAsync();
+            Assert.Equal(3, File.ReadAllLines(Path.Combine(env.Storage, "HISTORY5", "GV2002")).Length);
+        }
+
+        [Fact]
         public async Task ErrorReply_EndsInProtocolError()
         {
             using var env = new TestEnv();

@@ -53,7 +53,6 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 
 		public override void Enter(IContext ctx)
 		{
-			base.Enter(ctx);
 			_receivedLast = false;
 			_totChunksReceived = 0;
 
@@ -72,7 +71,10 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 
 			});
 
-
+			// Bytes already buffered (an empty history's end marker can come with the reply) are
+			// parsed only once the file is open, so they are not lost and no file is left open.
+			if (_historyStorage.IsHistoryFileOpen)
+				base.Enter(ctx);
 		}
 
 		public override void Exit(IContext ctx)
