@@ -2,6 +2,7 @@ using Android.Content;
 using PellaVia.MvvmCross.Plugin.Support.Target;
 using IT.Evvorix.GarbeVik.Business.Services;
 using IT.Evvorix.GarbeVik.GUI.Config;
+using IT.Evvorix.GarbeVik.GUI.Helpers;
 using IT.Evvorix.GarbeVik.Presentation;
 using MvvmCross.Binding;
 using MvvmCross.Binding.Bindings.Target.Construction;
@@ -108,7 +109,7 @@ namespace IT.Evvorix.GarbeVik.GUI
         {
             // The presenter is also registered as a singleton so other code can resolve the same
             // instance that MvvmCross uses to show views.
-            var presenter = new MvxFragmentsPresenter(AndroidViewAssemblies);
+            var presenter = new MvxCustomFragmentsPresenter(AndroidViewAssemblies);
             Mvx.RegisterSingleton<IMvxAndroidViewPresenter>(presenter);
             return presenter;
         }
