@@ -31,8 +31,6 @@ namespace uPLibrary.Networking.M2Mqtt
                 .WithTlsOptions(o => o.UseTls(secure));
         }
 
-        public bool IsConnected => _client.IsConnected;
-
         public byte Connect(string clientId)
         {
             var result = _client.ConnectAsync(_options.WithClientId(clientId).Build()).GetAwaiter().GetResult();
@@ -67,9 +65,7 @@ namespace uPLibrary.Networking.M2Mqtt.Messages
 {
     public abstract class MqttMsgBase
     {
-        public const byte QOS_LEVEL_AT_MOST_ONCE = 0x00;
         public const byte QOS_LEVEL_AT_LEAST_ONCE = 0x01;
-        public const byte QOS_LEVEL_EXACTLY_ONCE = 0x02;
     }
 
     public class MqttMsgPublishedEventArgs : EventArgs

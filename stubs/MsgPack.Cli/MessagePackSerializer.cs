@@ -23,7 +23,6 @@ namespace MsgPack
         public long AsInt64() => Convert.ToInt64(_value);
         public float AsSingle() => Convert.ToSingle(_value);
         public string AsString() => (string)_value;
-        public override string ToString() => Convert.ToString(_value);
     }
 }
 

@@ -41,8 +41,6 @@ namespace MvvmCross.Platform
             LazyConstructAndRegisterSingleton(typeof(TType), new[] { typeof(TInterface) });
         }
 
-        public static bool CanResolve(Type type) => _registry.ContainsKey(type);
-
         public static object Resolve(Type type)
         {
             if (!_registry.TryGetValue(type, out var factory))

@@ -112,14 +112,7 @@ namespace Plugin.BLE.Abstractions.EventArgs
 
     public class BluetoothStateChangedArgs : System.EventArgs
     {
-        public BluetoothState OldState { get; }
-        public BluetoothState NewState { get; }
-
-        public BluetoothStateChangedArgs(BluetoothState oldState, BluetoothState newState)
-        {
-            OldState = oldState;
-            NewState = newState;
-        }
+        public BluetoothState NewState { get; set; }
     }
 
     public class DeviceEventArgs : System.EventArgs
