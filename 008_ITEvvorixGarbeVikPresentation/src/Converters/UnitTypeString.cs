@@ -22,7 +22,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.Converters
         {
             // TryParse on the digit string accepts any integer, even one with no named member, so
             // an unnamed value reaches the default branch and throws. Only failed parsing falls
-            // back to None.
+            // back to Unknown.
             UnitTypeEnum unit = UnitTypeEnum.Unknown;
             Enum.TryParse<UnitTypeEnum>(value.ToString(), out unit);
             switch (unit)

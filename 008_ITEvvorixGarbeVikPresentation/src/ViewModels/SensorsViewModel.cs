@@ -170,7 +170,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                         UnitTypeEnum unit = UnitTypeEnum.Unknown;
                         int unitCode = (int)value;
                         // Unit code 0 is Fahrenheit and 1 Celsius; any other code falls back to
-                        // the generic temperature unit.
+                        // Unknown, the unit of a temperature not reported yet.
                         switch (unitCode)
                         {
                             case 0:
