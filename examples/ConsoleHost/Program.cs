@@ -171,12 +171,15 @@ namespace IT.Evvorix.GarbeVik.ConsoleHost
         {
             if (value == null)
                 return "null";
-            var type = value.GetType();
-            if (type.IsPrimitive || type.IsEnum || value is string || value is Guid || value is DateTime)
+            if (IsSimple(value.GetType()))
                 return value.ToString();
-            return string.Join(", ", type.GetProperties()
-                .Where(p => p.PropertyType.IsPrimitive || p.PropertyType.IsEnum || p.PropertyType == typeof(string) || p.PropertyType == typeof(Guid) || p.PropertyType == typeof(DateTime))
+            return string.Join(", ", value.GetType().GetProperties().Where(p => IsSimple(p.PropertyType))
                 .Select(p => $"{p.Name}={p.GetValue(value)}"));
+        }
+
+        private static bool IsSimple(Type type)
+        {
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(Guid) || type == typeof(DateTime);
         }
     }
 }

@@ -140,7 +140,6 @@ namespace Plugin.BLE
         public Task ConnectToDeviceAync(IDevice device)
         {
             var d = (Device)device;
-            d.State = DeviceState.Connecting;
             d.State = DeviceState.Connected;
             if (!ConnectedDevices.Contains(d))
                 ConnectedDevices.Add(d);
