@@ -88,8 +88,10 @@ namespace GarbeVik.Tests
             var fluid = await env.ConnectAsync("GV1001");
             var received = new List<Measure>();
             fluid.RealtimeReceived += (s, e) => { lock (received) received.AddRange(e.Snapshot); };
+            bool stored = false;
+            env.Resolve<IKnownDevicesService>().DeviceInfoUpdated += (s, e) => stored = true;
             await fluid.StartRealtimeUpdatesAsync();
-            await TestEnv.Eventually(() => received.Count == env.Device("GV1001").Data.Realtime.Count);
+            await TestEnv.Eventually(() => received.Count == env.Device("GV1001").Data.Realtime.Count && stored);
             Assert.IsType<ReceiveRealTimeState>(fluid.CurrentState);
             Assert.Equal(env.Device("GV1001").Data.Realtime.Select(r => (r.I, r.V)), received.Select(m => (m.Id, (float)m.Value)));
 
@@ -136,7 +138,7 @@ namespace GarbeVik.Tests
             int errors = 0;
             fluid.ProtocolError += (s, e) => errors++;
             await Assert.ThrowsAnyAsync<Exception>(() => fluid.DownloadHistoryAsync());
-            Assert.Equal(1, errors);
+            await TestEnv.Eventually(() => errors == 1);
             Assert.Equal(lines, File.ReadAllLines(Path.Combine(env.Storage, "HISTORY5", "GV1001")));
         }
 
