@@ -175,12 +175,12 @@ namespace GarbeVik.Tests
         [Fact]
         public async Task TioLink_PrefixedChunksWaitForCredits()
         {
-            using var env = new TestEnv();
+            using var env = new TestEnv(d => d.Controllers[1].Credits = 1);
             var fluid = await env.ConnectAsync("GV2002");
             var received = new List<Measure>();
             fluid.RealtimeReceived += (s, e) => { lock (received) received.AddRange(e.Snapshot); };
-            await fluid.StartRealtimeUpdatesAsync();
-            await fluid.GenericCommandWithoutResponseAsync(FluidCommandFactory.CreateSetRegistryCommand(24587, -20f));
+            await fluid.StartRealtimeUpdatesAsync().WaitAsync(TimeSpan.FromSeconds(10));
+            await fluid.GenericCommandWithoutResponseAsync(FluidCommandFactory.CreateSetRegistryCommand(24587, -20f)).WaitAsync(TimeSpan.FromSeconds(10));
             var controller = env.Device("GV2002").Controller;
             await TestEnv.Eventually(() => controller.Registers.ContainsKey(24587) && received.Count == 12);
             Assert.Equal(-200, controller.Registers[24587]);

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.EventArgs;
@@ -33,9 +34,9 @@ namespace IT.Evvorix.TIOService.Services
         ICharacteristic _charDataTX;
 
         /// <summary>
-        /// Credits the device has granted us to send; each data chunk spends one.
+        /// Credits the device has granted us to send; each data chunk waits for and spends one.
         /// </summary>
-        int _creditsOwnedOnRemoteRx;
+        SemaphoreSlim _creditsOwnedOnRemoteRx = new SemaphoreSlim(0);
         /// <summary>
         /// Credits we have granted the device; each received chunk spends one.
         /// </summary>
@@ -122,7 +123,7 @@ namespace IT.Evvorix.TIOService.Services
 
             _remoteCharacteristicSize = 0;
             _creditsGrantedTx = 0;
-            _creditsOwnedOnRemoteRx = 0;
+            _creditsOwnedOnRemoteRx = new SemaphoreSlim(0);
 
             _charCreditsTX = null;
             _charDataTX = null;
@@ -147,7 +148,8 @@ namespace IT.Evvorix.TIOService.Services
             if (value.Length == 2)
                 _remoteCharacteristicSize = value[1];
 
-            _creditsOwnedOnRemoteRx += credits;
+            if (credits > 0)
+                _creditsOwnedOnRemoteRx.Release(credits);
         }
 
         /// <summary>
@@ -240,11 +242,8 @@ namespace IT.Evvorix.TIOService.Services
             if (_charDataTX == null)
                 return false;
 
-            // With no credits left, waits for the next credits notification before writing.
-            if (_creditsOwnedOnRemoteRx == 0)
-                await AsyncFactory<CharacteristicUpdatedEventArgs>.FromEvent(_charCreditsRX, "ValueUpdated").ConfigureAwait(false);
-
-            _creditsOwnedOnRemoteRx  -- ;
+            // With no credits left, waits until a credits notification releases one.
+            await _creditsOwnedOnRemoteRx.WaitAsync().ConfigureAwait(false);
 
             bool rv = false;
             using (await _lockBleChannel.LockAsync().ConfigureAwait(false))
