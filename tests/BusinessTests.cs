@@ -108,7 +108,10 @@ namespace GarbeVik.Tests
         {
             using var env = new TestEnv();
             var fluid = await env.ConnectAsync("GV1001");
+            int records = 0;
+            fluid.RealtimeReceived += (s, e) => records += e.Snapshot.Count();
             await fluid.StartRealtimeUpdatesAsync();
+            await TestEnv.Eventually(() => records == env.Device("GV1001").Data.Realtime.Count);
             await fluid.StopRealtimeUpdatesAsync();
             Assert.IsType<IdleState>(fluid.CurrentState);
             await fluid.GenericCommandWithoutResponseAsync(FluidCommandFactory.CreateSetRegistryCommand(28672, 1));

@@ -176,8 +176,10 @@ namespace GarbeVik.Tests
             Assert.False(Directory.EnumerateFiles(Path.Combine(env.Storage, "HISTORY5")).Any());
 
             main.Start();
+            int records = 0;
+            fluid.RealtimeReceived += (s, e) => records += e.Snapshot.Count();
             await fluid.StartRealtimeUpdatesAsync();
-            await TestEnv.Eventually(() => main.Serial == "GV1001");
+            await TestEnv.Eventually(() => main.Serial == "GV1001" && records == env.Device("GV1001").Data.Realtime.Count);
             await Run(main.GetHistoryCommand);
             Assert.Equal(5, File.ReadAllLines(Path.Combine(env.Storage, "HISTORY5", "GV1001")).Length);
             Assert.IsType<ReceiveRealTimeState>(fluid.CurrentState);
