@@ -103,17 +103,42 @@ namespace GarbeVik.Tests
             Assert.Equal(received.Count, late.Count);
         }
 
+        /// <summary>
+        /// A start reply that is already buffered when its wait state is entered.
+        /// </summary>
         [Fact]
-        public async Task StopRealtime_ReturnsToIdleAndCommandsReachTheController()
+        public async Task StartReply_AlreadyBufferedHandsTheRestOnAndLeavesNoTimeout()
         {
             using var env = new TestEnv();
             var fluid = await env.ConnectAsync("GV1001");
-            int records = 0;
-            fluid.RealtimeReceived += (s, e) => records += e.Snapshot.Count();
-            await fluid.StartRealtimeUpdatesAsync();
-            await TestEnv.Eventually(() => records == env.Device("GV1001").Data.Realtime.Count);
-            await fluid.StopRealtimeUpdatesAsync();
-            Assert.IsType<IdleState>(fluid.CurrentState);
+            var ctx = (IContext)fluid;
+            var received = new List<Measure>();
+            fluid.RealtimeReceived += (s, e) => received.AddRange(e.Snapshot);
+            var record = Record(103, 45);
+            ctx.ChangeState(new WaitStartRealtimeResponseState(System.Text.Encoding.ASCII.GetBytes("OK\tGV1001\tGold\r\n").Concat(record.Take(5)).ToList()));
+            Assert.IsType<ReceiveRealTimeState>(fluid.CurrentState);
+            fluid.CurrentState.IncomingChunk(ctx, record.Skip(5).ToArray());
+            Assert.Equal(45f, Assert.Single(received).Value);
+            await Task.Delay(TimeSpan.FromSeconds(32));
+            Assert.IsType<ReceiveRealTimeState>(fluid.CurrentState);
+        }
+
+        /// <summary>
+        /// The stop is sent while the controller still streams its records.
+        /// </summary>
+        [Fact]
+        public async Task StopRealtime_ReturnsToIdleAndCommandsReachTheController()
+        {
+            using var env = new TestEnv(d => { d.Controllers[0].Credits = 4; d.Controllers[0].Realtime = Enumerable.Range(0, 400).Select(i => new RecordData { I = 103, V = i }).ToList(); });
+            var fluid = await env.ConnectAsync("GV1001");
+            for (int i = 0; i < 60; i++)
+            {
+                await fluid.StartRealtimeUpdatesAsync().WaitAsync(TimeSpan.FromSeconds(10));
+                Assert.IsType<ReceiveRealTimeState>(fluid.CurrentState);
+                await Task.Delay(i % 5);
+                await fluid.StopRealtimeUpdatesAsync().WaitAsync(TimeSpan.FromSeconds(10));
+                Assert.IsType<IdleState>(fluid.CurrentState);
+            }
             await fluid.GenericCommandWithoutResponseAsync(FluidCommandFactory.CreateSetRegistryCommand(28672, 1));
             var controller = env.Device("GV1001").Controller;
             await TestEnv.Eventually(() => controller.Registers.ContainsKey(28672));
@@ -143,6 +168,23 @@ namespace GarbeVik.Tests
             await Assert.ThrowsAnyAsync<Exception>(() => fluid.DownloadHistoryAsync());
             await TestEnv.Eventually(() => errors == 1);
             Assert.Equal(lines, File.ReadAllLines(Path.Combine(env.Storage, "HISTORY5", "GV1001")));
+        }
+
+        [Fact]
+        public async Task DownloadHistory_EndsInProtocolErrorWhenRecordsStopBeforeTheEnd()
+        {
+            using var env = new TestEnv();
+            var fluid = await env.ConnectAsync("GV1001");
+            var ctx = (IContext)fluid;
+            int errors = 0;
+            fluid.ProtocolError += (s, e) => errors++;
+            ctx.ChangeState(new WaitGetHistoryResponseState(new List<byte>()));
+            fluid.CurrentState.IncomingChunk(ctx, System.Text.Encoding.ASCII.GetBytes("OK\tGV1001\r\n").Concat(Record(103, 42)).ToArray());
+            Assert.IsType<ReceiveHistoryState>(fluid.CurrentState);
+            await TestEnv.Eventually(() => errors == 1, 35);
+            Assert.IsType<ProtocolErrorState>(fluid.CurrentState);
+            Assert.False(env.Resolve<IHistoryStorageService>().IsHistoryFileOpen);
+            Assert.False(await env.Resolve<IHistoryStorageService>().HistoryAlreadyExistsAsync("GV1001"));
         }
 
         [Fact]

@@ -41,7 +41,7 @@ namespace IT.Evvorix.GarbeVik.Business.Helpers
         /// <summary>
         /// Returns how many bytes lie from startPos up to the next marker 0x83 0xA1 'i' (a
         /// three-entry map whose first key is "i"), or -1 when none is found. After a mismatch the
-        /// byte is not re-tested as a marker start.
+        /// byte is tested again as a marker start.
         /// </summary>
         private int TotBytesToSkip(int startPos)
         {
@@ -63,7 +63,7 @@ namespace IT.Evvorix.GarbeVik.Business.Helpers
                 }
                 else
                 {
-                    progFind = 0;
+                    progFind = _data[pos] == toFind[0] ? 1 : 0;
                 }
             }
             return -1;

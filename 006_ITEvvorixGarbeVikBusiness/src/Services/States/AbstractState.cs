@@ -60,21 +60,27 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 
 		public void IncomingChunk(IContext ctx, byte[] dataBlock)
 		{	
-			if (dataBlock != null && dataBlock.Length != 0)
+			// The shared buffer is locked, so a state entered on the caller's thread does not
+			// change it while a chunk is parsed on the notification thread.
+			lock (_buffer)
 			{
-				_buffer.AddRange(dataBlock);
+				if (dataBlock != null && dataBlock.Length != 0)
+				{
+					_buffer.AddRange(dataBlock);
+				}
+				// Runs even on a null or empty chunk, so a caller can force a re-parse of what is
+				// buffered.
+				TryCompletePayload(ctx);
 			}
-			// Runs even on a null or empty chunk, so a caller can force a re-parse of what is
-			// buffered.
-			TryCompletePayload(ctx);
 		}
 
 		public string GetWholeBufferAsString()
 		{
 			var arr = _buffer.ToArray();
-			// Decodes the whole buffer each call; a multibyte character split across chunks
-			// decodes wrongly until its last byte arrives.
-			string s = System.Text.Encoding.UTF8.GetString(arr, 0, arr.Length);
+			// Decodes the whole buffer each call, one character per byte (ISO-8859-1), so the
+			// callers' character counts are byte counts even where binary records lie among the
+			// ASCII reply lines.
+			string s = System.Text.Encoding.GetEncoding("iso-8859-1").GetString(arr, 0, arr.Length);
 			return s;
 		}	
 

@@ -80,6 +80,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 		public override void Exit(IContext ctx)
 		{
 			base.Exit(ctx);
+			StopTimeoutTimer();
 
 			// Closed with false here, so a download that did not finish is not marked complete;
 			// after the last record SaveHistoryData has already completed it.
@@ -203,7 +204,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 				Measure measure = MeasuresMapper.CreateEntity(currJsonStr);
 				
 				measures.Add(measure);
-				// String length stands in for byte count, which holds only for ASCII JSON.
+				// String length is the byte count, since the buffer is decoded one character per byte.
 				readChunksLen += currJsonStr.Length;
 			}
 
@@ -231,7 +232,20 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 
 		public override void TryCompletePayload(IContext ctx)
 		{
+			// The 30 s timeout counts from the last bytes received, so a device that stops sending
+			// before the end marker ends in the error state; Exit stops the timer.
+			StopTimeoutTimer();
+			StartTimeoutTimer(ctx);
 			TryCompleteMsgPack(ctx);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			base.Dispose(disposing);
+			if (disposing)
+			{
+				StopTimeoutTimer();
+			}
 		}
 
 	}

@@ -18,8 +18,8 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 
 		protected override void OnReceivedLineResponse(IContext ctx, string line)
 		{
-			// The line's character count is taken as its byte count, which holds only while the
-			// reply is plain ASCII.
+			// The line's character count is its byte count, since the buffer is decoded one
+			// character per byte.
 			_buffer.RemoveRange(0, line.Length);
 			Payload = new RawDataPayload(line);
 		

@@ -125,7 +125,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 					if (indexFirstResponse > 0)
 					{
 						var header = line.Substring(0, indexFirstResponse);
-						// Assumes the leading text is ASCII, so characters and bytes agree.
+						// The buffer is decoded one character per byte, so characters and bytes agree.
 						_buffer.RemoveRange(0, indexFirstResponse);
 						Payload = new RawDataPayload(header);
 						ctx.OnReceivedUnknownPayload(Payload as RawDataPayload);
@@ -142,17 +142,21 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 
 		public override void Enter(IContext ctx)
 		{
-			// base.Enter parses first, so a complete reply already buffered is handled before the
-			// clear below; anything left over is discarded.
-			base.Enter(ctx);
-			if (_buffer.Count > 0)
-			{
-				_buffer.RemoveRange(0, _buffer.Count);
-			}
-
-			// Started once per state object; a second Enter finds the timer already set and skips
-			// it.
+			// Started once per state object, before base.Enter, so the Exit of a reply handled there
+			// stops it; a second Enter finds the timer already set and skips it.
 			StartTimeoutTimer(ctx);
+			// base.Enter parses first, so a complete reply already buffered is handled before the
+			// clear below; anything left over is discarded, unless that reply has switched state
+			// (Exit cleared the timer) and the bytes belong to the next state. Both hold the lock
+			// of IncomingChunk, so a chunk being parsed is not cut under it.
+			lock (_buffer)
+			{
+				base.Enter(ctx);
+				if (_timer != null && _buffer.Count > 0)
+				{
+					_buffer.RemoveRange(0, _buffer.Count);
+				}
+			}
 
 		}
 
