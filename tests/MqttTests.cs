@@ -96,10 +96,16 @@ namespace GarbeVik.Tests
             var published = client.PublishAsync("garbevik-test/ack", new byte[] { 42 });
             var (type, body) = await ReadPacketAsync(stream);
             Assert.Equal(0x32, type);
+            var second = client.PublishAsync("garbevik-test/ack", new byte[] { 43 });
+            var (_, secondBody) = await ReadPacketAsync(stream);
             await Task.Delay(500);
             Assert.False(published.IsCompleted);
 
             int topicLength = body[0] << 8 | body[1];
+            await stream.WriteAsync(new byte[] { 0x40, 2, secondBody[2 + topicLength], secondBody[3 + topicLength] });
+            Assert.True((await second).IsPublished);
+            await Task.Delay(500);
+            Assert.False(published.IsCompleted);
             await stream.WriteAsync(new byte[] { 0x40, 2, body[2 + topicLength], body[3 + topicLength] });
             Assert.True((await published).IsPublished);
             listener.Stop();

@@ -1,7 +1,7 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using uPLibrary.Networking.M2Mqtt;
 using uPLibrary.Networking.M2Mqtt.Messages;
-using Nito.AsyncEx;
 
 namespace PellaVia.Portable.Mqtt.Extensions
 {
@@ -20,13 +20,34 @@ namespace PellaVia.Portable.Mqtt.Extensions
         public static Task<MqttMsgPublishedEventArgs> PublishAsync(
             this MqttClient client, string topic, byte[] data)
         {
-            // The event subscription is made before Publish so a confirmation that arrives quickly
-            // is not missed; the task completes on the next MqttMsgPublished event raised by this
-            // client.
-            var tcs = AsyncFactory<MqttMsgPublishedEventArgs>.FromEvent(client, "MqttMsgPublished");
+            // The handler is added before Publish so a confirmation that arrives quickly is not
+            // missed; the task completes on the MqttMsgPublished event that carries the id of this
+            // message, not on another message's.
+            var tcs = new TaskCompletionSource<MqttMsgPublishedEventArgs>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var early = new List<MqttMsgPublishedEventArgs>();
+            int messageId = -1;
+            MqttMsgPublishedEventHandler handler = (sender, e) =>
+            {
+                lock (early)
+                {
+                    if (messageId < 0)
+                        early.Add(e);
+                    else if (e.MessageId == messageId)
+                        tcs.TrySetResult(e);
+                }
+            };
+            client.MqttMsgPublished += handler;
             // QoS 1 makes the broker acknowledge receipt; the message is not retained.
-            client.Publish(topic, data, MqttMsgBase.QOS_LEVEL_AT_LEAST_ONCE, false);
-            return tcs;
+            ushort id = client.Publish(topic, data, MqttMsgBase.QOS_LEVEL_AT_LEAST_ONCE, false);
+            lock (early)
+            {
+                messageId = id;
+                var ack = early.Find(e => e.MessageId == id);
+                if (ack != null)
+                    tcs.TrySetResult(ack);
+            }
+            tcs.Task.ContinueWith(t => client.MqttMsgPublished -= handler);
+            return tcs.Task;
         }
     }
 }

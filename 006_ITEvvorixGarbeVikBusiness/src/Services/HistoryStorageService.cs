@@ -48,45 +48,51 @@ namespace IT.Evvorix.GarbeVik.Business.Services
         {
             var deviceSerial = Path.GetFileName(aFile);
             _mqttSvc.Connect(_config.Address, _config.Port, _config.UseSsl);
-            using (var stream = await CrossIO.File.OpenAsync(aFile, CrossFileMode.Open, CrossFileAccess.Read))
-            using (var sr = new StreamReader(stream))
+            try
             {
-
-                if (sr.BaseStream.Length > 0)
+                using (var stream = await CrossIO.File.OpenAsync(aFile, CrossFileMode.Open, CrossFileAccess.Read))
+                using (var sr = new StreamReader(stream))
                 {
-                    // A measure with id 61 and value 0 is published ahead of the lines, only when
-                    // the file is not empty.
-                    var zeroMeasure = new Measure(61, DateTime.UtcNow, 0);
 
-                    await _mqttSvc.PublishHistoryAsync(_config.BaseTopic, deviceSerial, zeroMeasure).ConfigureAwait(false);
-                    // Progress is the byte position of the reader's stream against its length, so
-                    // it tracks buffered reads, not lines sent.
-                    aNotifier.Report(sr.BaseStream.Position, sr.BaseStream.Length);
-                }
+                    if (sr.BaseStream.Length > 0)
+                    {
+                        // A measure with id 61 and value 0 is published ahead of the lines, only when
+                        // the file is not empty.
+                        var zeroMeasure = new Measure(61, DateTime.UtcNow, 0);
 
-                string line;
-                while ((line = await sr.ReadLineAsync()) != null)
-                {
-                    Measure m = null;
-                    try
-                    {
-                        // Lines that fail to parse are skipped without stopping the upload.
-                        m = MeasuresMapper.CreateEntity(line);
-                    }
-                    catch (Exception e)
-                    {
-                        //Ignoramos el error y avanzamos a la siguiente linea
-                        continue;
+                        await _mqttSvc.PublishHistoryAsync(_config.BaseTopic, deviceSerial, zeroMeasure).ConfigureAwait(false);
+                        // Progress is the byte position of the reader's stream against its length, so
+                        // it tracks buffered reads, not lines sent.
+                        aNotifier.Report(sr.BaseStream.Position, sr.BaseStream.Length);
                     }
 
-                    await _mqttSvc.PublishHistoryAsync(_config.BaseTopic, deviceSerial, m).ConfigureAwait(false);
-                    // Cancellation is checked after each publish, so a cancelled upload leaves the
-                    // file in place and the connection open.
-                    aCancelToken.ThrowIfCancellationRequested();
-                    aNotifier.Report(sr.BaseStream.Position, sr.BaseStream.Length);
+                    string line;
+                    while ((line = await sr.ReadLineAsync()) != null)
+                    {
+                        Measure m = null;
+                        try
+                        {
+                            // Lines that fail to parse are skipped without stopping the upload.
+                            m = MeasuresMapper.CreateEntity(line);
+                        }
+                        catch (Exception e)
+                        {
+                            //Ignoramos el error y avanzamos a la siguiente linea
+                            continue;
+                        }
+
+                        await _mqttSvc.PublishHistoryAsync(_config.BaseTopic, deviceSerial, m).ConfigureAwait(false);
+                        // Cancellation is checked after each publish, so a cancelled upload leaves the
+                        // file in place; the connection is closed below.
+                        aCancelToken.ThrowIfCancellationRequested();
+                        aNotifier.Report(sr.BaseStream.Position, sr.BaseStream.Length);
+                    }
                 }
             }
-            _mqttSvc.Disconnect();
+            finally
+            {
+                _mqttSvc.Disconnect();
+            }
 
             // The file is deleted only after every line was read, so an exception earlier keeps it
             // for a later retry.
@@ -97,13 +103,12 @@ namespace IT.Evvorix.GarbeVik.Business.Services
         /// Devuelve los archivos de historial disponibles en formato json. (el nombre del archivo es el serial del dispositivo)
         /// </summary>
         /// <returns></returns>
-        public Task<string[]> GetHistoryFilesAsync()
+        public async Task<string[]> GetHistoryFilesAsync()
         {
-            // The directory creation is not awaited, so listing may run before the folder exists.
             var path = CrossIO.FileSystem.ToAbsolutePath(_HISTORY_DIR);
-            CrossIO.Directory.CreateDirectoryAsync(path).ConfigureAwait(false);
+            await CrossIO.Directory.CreateDirectoryAsync(path).ConfigureAwait(false);
 
-            return CrossIO.Directory.GetFilesAsync(path, false);
+            return await CrossIO.Directory.GetFilesAsync(path, false).ConfigureAwait(false);
         }
 
         /// <summary>
