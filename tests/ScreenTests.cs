@@ -71,11 +71,10 @@ namespace GarbeVik.Tests
 
             await Run(discovery.StartScanCommand);
             Assert.Contains("[alert] Scan is already in progress", env.Output);
-            Assert.False(discovery.ScanInProgress);
-            Assert.False(env.Adapter.IsScanning);
+            Assert.True(discovery.ScanInProgress);
+            Assert.True(env.Adapter.IsScanning);
             Assert.Equal(3, discovery.DiscoveredDevices.Count);
 
-            await Run(discovery.StartScanCommand);
             env.Adapter.ScanTimeout = 100;
             await Run(discovery.StopScanCommand);
             await Run(discovery.StartScanCommand);
@@ -99,6 +98,7 @@ namespace GarbeVik.Tests
                 var discovery = env.Construct<DiscoveryViewModel>();
                 await Run(discovery.StartScanCommand);
                 Assert.Contains("[alert] Bluetooth is not ready", env.Output);
+                Assert.DoesNotContain("Scan is not in progress", env.Output);
                 Assert.False(env.Adapter.IsScanning);
             }
         }
@@ -143,6 +143,10 @@ namespace GarbeVik.Tests
             Assert.Equal(DeviceState.Connected, main.DeviceStatus);
             await env.Adapter.DisconnectDeviceAsync(env.Device("GV1001"));
             Assert.Equal(DeviceState.Disconnected, main.DeviceStatus);
+            env.Adapter.DiscoveredDevices.Clear();
+            await Run(main.ConnectCommand);
+            Assert.Equal(DeviceState.Disconnected, main.DeviceStatus);
+            env.Adapter.DiscoveredDevices.Add(env.Device("GV1001"));
             await Run(main.ConnectCommand);
             Assert.Equal(DeviceState.Connected, main.DeviceStatus);
 
@@ -210,7 +214,9 @@ namespace GarbeVik.Tests
             await Run(commands.DefrostCommand);
             Assert.False(commands.DefrostEnabled);
             var input = Console.In;
-            Console.SetIn(new StringReader("-2,5\n"));
+            Console.SetIn(new StringReader("abc\n-2,5\n"));
+            await Run(commands.SelectItemCommand, commands.Items[0]);
+            Assert.DoesNotContain(controller.Commands, c => c.Contains("\"24585,"));
             await Run(commands.SelectItemCommand, commands.Items[0]);
             Console.SetIn(input);
             await TestEnv.Eventually(() => controller.Registers.Count == 5);

@@ -425,12 +425,14 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                     {
                         return false;
                     }
-                    // A failed parse leaves floatVal at 0, so unparsable input writes a setpoint
-                    // of 0.
+                    // Unparsable input is rejected like a cancel, so nothing is written.
                     Single floatVal = 0;
                     // A comma is turned into a dot and parsing uses invariant culture, so "4,5"
                     // and "4.5" both read as 4.5.
-                    Single.TryParse(promptResult.Value?.Replace(',', '.')?.Trim(), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowLeadingSign, System.Globalization.CultureInfo.InvariantCulture, out floatVal);
+                    if (!Single.TryParse(promptResult.Value?.Replace(',', '.')?.Trim(), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowLeadingSign, System.Globalization.CultureInfo.InvariantCulture, out floatVal))
+                    {
+                        return false;
+                    }
                     int idSp = 0;
                     // Maps each item register to the register that receives its setpoint. Any
                     // other id throws, which HandleException reports.

@@ -221,6 +221,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
 
         private async Task OnStartScanAsync()
         {
+            bool started = false;
             try
             {
                 // A second start while scanning is reported as an error instead of being ignored.
@@ -235,6 +236,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
 
                 // Set before the scan starts so a parallel start hits the guard above.
                 ScanInProgress = true;
+                started = true;
 
 
                 // A fresh collection per scan replaces the bound list, so results from an earlier
@@ -245,9 +247,12 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
             }
             catch (Exception e)
             {
-                // Resets ScanInProgress when the start failed after the flag was set; if it was
-                // never set, the stop reports its own "not in progress" error.
-                StopScanCommand.Execute(null);
+                // Resets ScanInProgress when this start failed after setting the flag; a start
+                // refused by the guards leaves a running scan and its results alone.
+                if (started)
+                {
+                    StopScanCommand.Execute(null);
+                }
                 HandleException(e);
             }
         }

@@ -165,15 +165,16 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
             base.Start();
 
             BluetoothStatus = CrossBluetoothLE.Current.State;
-            if(CurrentDevice == null)
+            // CurrentDevice is looked up once, so a link that drops meanwhile cannot make it null
+            // between the check and the read.
+            var device = CurrentDevice;
+            if(device == null)
             {
                 DeviceStatus = DeviceState.Disconnected;
             }
             else
             {
-                // CurrentDevice is read twice here and can become null between the reads if the
-                // link drops.
-                DeviceStatus = CurrentDevice.State;
+                DeviceStatus = device.State;
             }
         }
         #endregion
@@ -292,6 +293,8 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
             }
             catch (Exception ex)
             {
+                // A failed attempt does not stay Connecting, so the UI stops showing progress.
+                DeviceStatus = DeviceState.Disconnected;
                 HandleException(ex);
             }
         }
