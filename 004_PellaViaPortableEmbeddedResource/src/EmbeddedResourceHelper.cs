@@ -21,7 +21,7 @@ namespace PellaVia.Portable.EmbeddedResources {
 		}
 
 		public static byte[] GetBytes(Assembly assembly, string resource) {
-			Stream stream = GetStream(assembly, resource);
+			using (Stream stream = GetStream(assembly, resource))
 			using (MemoryStream ms = new MemoryStream()) {
 				stream.CopyTo(ms);
 				return ms.ToArray();

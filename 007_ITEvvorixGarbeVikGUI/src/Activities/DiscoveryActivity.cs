@@ -25,6 +25,10 @@ namespace IT.Evvorix.GarbeVik.GUI.Activities
         #region Attributes
 
         Android.Support.V7.Widget.Toolbar _toolbar;
+        /// <summary>
+        /// Set by the answer to the enable request, so the resume that follows it does not ask again.
+        /// </summary>
+        bool _enableBLEAnswered;
 
         #endregion
 
@@ -50,16 +54,27 @@ namespace IT.Evvorix.GarbeVik.GUI.Activities
                 return;
             }
             Intent enableBtIntent = new Intent(Android.Bluetooth.BluetoothAdapter.ActionRequestEnable);
-            // Request code 0b10 is 2; a result handler must compare against that value.
+            // Request code 0b10 is 2; the result handler below compares against that value.
             StartActivityForResult(enableBtIntent, 0b10);
+        }
+
+        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            base.OnActivityResult(requestCode, resultCode, data);
+            _enableBLEAnswered = requestCode == 0b10;
         }
 
         protected override void OnResume()
         {
             base.OnResume();
-            // Checked on every resume, so turning Bluetooth off while away prompts again on
-            // return.
-            CheckEnableBLE();
+            // Checked on every resume but the one that follows the user's answer, so turning
+            // Bluetooth off while away prompts again on return and a refusal is not asked again
+            // at once.
+            if (!_enableBLEAnswered)
+            {
+                CheckEnableBLE();
+            }
+            _enableBLEAnswered = false;
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
