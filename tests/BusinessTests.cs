@@ -204,6 +204,36 @@ namespace GarbeVik.Tests
             Assert.Equal(3, File.ReadAllLines(Path.Combine(env.Storage, "HISTORY5", "GV2002")).Length);
         }
 
+        /// <summary>
+        /// A link whose reply, with the end of an empty history, arrives before its send returns.
+        /// </summary>
+        private class InstantReplyLink : ITioService
+        {
+            public event EventHandler<ReceivedChunkEventArgs> DataChunkReceived;
+            public Guid DeviceId => Guid.Empty;
+            public Task InitializeAsync(Plugin.BLE.Abstractions.Contracts.IDevice aDevice) => Task.CompletedTask;
+            public Task DeInitializeAsync() => Task.CompletedTask;
+
+            public Task SendDataAsync(byte[] data)
+            {
+                if (System.Text.Encoding.ASCII.GetString(data).Contains("BLE_GET_HISTORY"))
+                    DataChunkReceived?.Invoke(this, new ReceivedChunkEventArgs(System.Text.Encoding.Latin1.GetBytes("OK\tGV1001\r\n\u0080")));
+                return Task.CompletedTask;
+            }
+        }
+
+        [Fact]
+        public async Task DownloadHistory_EndsWhenItsReplyComesBeforeTheSendReturns()
+        {
+            using var env = new TestEnv();
+            await env.Resolve<IHistoryStorageService>().GetHistoryFilesAsync();
+            var fluid = new FluidService(new InstantReplyLink(), env.Resolve<IKnownDevicesService>());
+            await fluid.InitializeAsync(null);
+            await fluid.DownloadHistoryAsync().WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.IsType<IdleState>(fluid.CurrentState);
+            Assert.Empty(File.ReadAllLines(Path.Combine(env.Storage, "HISTORY5", "GV1001")));
+        }
+
         [Fact]
         public async Task ErrorReply_EndsInProtocolError()
         {

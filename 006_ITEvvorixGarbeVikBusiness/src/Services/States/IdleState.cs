@@ -40,6 +40,11 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			ctx.ChangeState(new WaitGetHistoryResponseState(_buffer));
 			var changedStateTask = Nito.AsyncEx.AsyncFactory<StateArgs>.FromEvent(
 										ctx, "StateChanged");
+			// The change after it is subscribed to inside the raise of the first one, before the
+			// download state is entered, so a download that ends while the send is still returning
+			// is not missed.
+			var nextChangedStateTask = changedStateTask.ContinueWith(t => Nito.AsyncEx.AsyncFactory<StateArgs>.FromEvent(
+										ctx, "StateChanged"), TaskContinuationOptions.ExecuteSynchronously).Unwrap();
 			await ctx.SendDownloadHistoryAsync().ConfigureAwait(false);
 
 			var waitResponse = await changedStateTask;
@@ -48,8 +53,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			{
 				// A successful reply only moves into the download state; the task ends at the
 				// change after it, which is idle, error or timeout.
-				await Nito.AsyncEx.AsyncFactory<StateArgs>.FromEvent(
-										ctx, "StateChanged").ConfigureAwait(false);
+				await nextChangedStateTask.ConfigureAwait(false);
 			}
 
 		}
