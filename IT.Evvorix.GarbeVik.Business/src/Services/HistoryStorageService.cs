@@ -9,6 +9,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using IT.Evvorix.GarbeVik.PlatOne.Helpers;
+using IT.Evvorix.GarbeVik.Business.Constants;
 
 namespace IT.Evvorix.GarbeVik.Business.Services
 {
@@ -58,7 +59,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services
                     {
                         // A measure with id 61 and value 0 is published ahead of the lines, only when
                         // the file is not empty.
-                        var zeroMeasure = new Measure(61, DateTime.UtcNow, 0);
+                        var zeroMeasure = new Measure(SensorsId.InfoNotification, DateTime.UtcNow, 0);
 
                         await _mqttSvc.PublishHistoryAsync(_config.BaseTopic, deviceSerial, zeroMeasure).ConfigureAwait(false);
                         // Progress is the byte position of the reader's stream against its length, so

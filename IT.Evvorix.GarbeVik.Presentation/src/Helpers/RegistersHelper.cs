@@ -1,5 +1,6 @@
 using IT.Evvorix.GarbeVik.Presentation.Resources;
 using System;
+using IT.Evvorix.GarbeVik.Business.Constants;
 
 namespace IT.Evvorix.GarbeVik.Presentation.Helpers
 {
@@ -19,14 +20,14 @@ namespace IT.Evvorix.GarbeVik.Presentation.Helpers
             // uses 125. Unlisted ids return an empty string, never null.
             switch (id)
             {
-                case 28674: return CoreResources.eco;
-                case 28675: return CoreResources.sp1;
-                case 28676: return CoreResources.sp2;
-                case 28677: return CoreResources.sp3;
-                case 24576: return CoreResources.refrigerator_temp;
-                case 24577: return CoreResources.evaportator_temp;
-                case 24583: return CoreResources.sp_temp;
-                case 24580: return CoreResources.main_voltage;
+                case RegistersId.ModalitaEco: return CoreResources.eco;
+                case RegistersId.ModalitaS1: return CoreResources.sp1;
+                case RegistersId.ModalitaS2: return CoreResources.sp2;
+                case RegistersId.ModalitaS3: return CoreResources.sp3;
+                case RegistersId.MisuraIngressoPr1: return CoreResources.refrigerator_temp;
+                case RegistersId.MisuraIngressoPr2: return CoreResources.evaportator_temp;
+                case RegistersId.ValoreSetPoint: return CoreResources.sp_temp;
+                case RegistersId.MisuraTensione: return CoreResources.main_voltage;
                 default: return string.Empty;
 
             }

@@ -1,5 +1,6 @@
 using IT.Evvorix.GarbeVik.Presentation.Resources;
 using System;
+using IT.Evvorix.GarbeVik.Business.Constants;
 
 namespace IT.Evvorix.GarbeVik.Presentation.Helpers
 {
@@ -19,25 +20,25 @@ namespace IT.Evvorix.GarbeVik.Presentation.Helpers
             // negatives, yields an empty string rather than null, so bindings always get a string.
             switch (id)
             {             
-                case 107:
-                case 108: return CoreResources.num_doors;
-                case 109: return CoreResources.num_auto_defrost;
-                case 110: return CoreResources.num_man_defrost;
-                case 111: return CoreResources.tot_on_hours;
-                case 112: return CoreResources.compressor_hours;
-                case 113: return CoreResources.defrost_hours;
-                case 114: return CoreResources.fan_hours;
-                case 115: return CoreResources.light_hours;
-                case 125: return CoreResources.eco;
-                case 126: return CoreResources.sp1;
-                case 127: return CoreResources.sp2;
-                case 128: return CoreResources.sp3;
+                case SensorsId.PorteLow:
+                case SensorsId.PorteHi: return CoreResources.num_doors;
+                case SensorsId.NumAutoDefrost: return CoreResources.num_auto_defrost;
+                case SensorsId.NumManualDefrost: return CoreResources.num_man_defrost;
+                case SensorsId.TotalOnHours: return CoreResources.tot_on_hours;
+                case SensorsId.CompressorHours: return CoreResources.compressor_hours;
+                case SensorsId.DefrostHours: return CoreResources.defrost_hours;
+                case SensorsId.FanHours: return CoreResources.fan_hours;
+                case SensorsId.LightHours: return CoreResources.light_hours;
+                case SensorsId.ModalitaEco: return CoreResources.eco;
+                case SensorsId.ModalitaS1: return CoreResources.sp1;
+                case SensorsId.ModalitaS2: return CoreResources.sp2;
+                case SensorsId.ModalitaS3: return CoreResources.sp3;
                 // The sensor and register tables share resource keys, so eco, sp1 to sp3 and the
                 // temperatures read the same whichever id scheme the screen binds.
-                case 103: return CoreResources.refrigerator_temp;
-                case 104: return CoreResources.evaportator_temp;
-                case 120: return CoreResources.sp_temp;
-                case 105: return CoreResources.main_voltage;
+                case SensorsId.MisuraIngressoPr1: return CoreResources.refrigerator_temp;
+                case SensorsId.MisuraIngressoPr2: return CoreResources.evaportator_temp;
+                case SensorsId.ValoreSetPoint: return CoreResources.sp_temp;
+                case SensorsId.MisuraTensione: return CoreResources.main_voltage;
                 default: return string.Empty;
               
             }

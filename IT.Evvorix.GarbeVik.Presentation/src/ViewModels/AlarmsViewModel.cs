@@ -14,6 +14,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using IT.Evvorix.GarbeVik.Business.Constants;
 
 
 namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
@@ -101,7 +102,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                 await ShowLoadingForLongOperationAsync<bool>(async () =>
                 {
                     // Writes the selected alarm type number to register 0x7007.
-                    var setRegMessage = FluidCommandFactory.CreateSetRegistryCommand(0x7007, (int)item.Id);
+                    var setRegMessage = FluidCommandFactory.CreateSetRegistryCommand(RegistersId.TacitazioneAllarmi, (int)item.Id);
                     await _fluidService.GenericCommandWithoutResponseAsync(setRegMessage);
                     // The bool result only satisfies the generic helper; no response is awaited
                     // from the device.
@@ -126,7 +127,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
             {
                 // Measure 64 carries the alarm state as a single number that the factory expands
                 // into alarm rows.
-                if (measure.Id == 64)
+                if (measure.Id == SensorsId.AlarmNotification)
                 {
                     var value = (int)measure.AsFloat();
                     // The list is rebuilt in full on every update, so an alarm that is cleared on

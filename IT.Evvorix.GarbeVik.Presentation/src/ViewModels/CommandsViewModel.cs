@@ -19,6 +19,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using IT.Evvorix.GarbeVik.PlatOne.Entities;
 using System.Windows.Input;
+using IT.Evvorix.GarbeVik.Business.Constants;
 
 namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
 {
@@ -169,10 +170,10 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
         #region Settings Properties
 
         private List<ValueItem> _items = new List<ValueItem>() {
-            new ValueItem(28674,true),
-            new ValueItem(28675,true),
-            new ValueItem(28676,true),
-            new ValueItem(28677,true),
+            new ValueItem(RegistersId.ModalitaEco,true),
+            new ValueItem(RegistersId.ModalitaS1,true),
+            new ValueItem(RegistersId.ModalitaS2,true),
+            new ValueItem(RegistersId.ModalitaS3,true),
         };
         /// <summary>
         /// Collection of value items.
@@ -315,7 +316,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                     // Sends the opposite of the current checked state, so each press toggles:
                     // checked writes 0 and unchecked writes 1.
                     int defrostValue = DefrostChecked ? 0 : 1;
-                    FluidCommand command = FluidCommandFactory.CreateSetRegistryCommand(20497, defrostValue);
+                    FluidCommand command = FluidCommandFactory.CreateSetRegistryCommand(RegistersId.Sbrinamento, defrostValue);
                     await _fluidService.GenericCommandWithoutResponseAsync(command).ConfigureAwait(false);
                     return true;
                 }, false);
@@ -352,7 +353,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                     // Toggle as for defrost: the state last confirmed by measure 119 decides the
                     // value written.
                     int lockValue = LockRefrigeratorChecked ? 0 : 1;
-                    FluidCommand command = FluidCommandFactory.CreateSetRegistryCommand(28672, lockValue);
+                    FluidCommand command = FluidCommandFactory.CreateSetRegistryCommand(RegistersId.BloccoFrigo, lockValue);
                     await _fluidService.GenericCommandWithoutResponseAsync(command);
                     return true;
                 }, false);
@@ -386,7 +387,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                 {
                     // Toggle based on the state last confirmed by measure 135.
                     int disableValue = DisableDoorChecked ? 0 : 1;
-                    FluidCommand command = FluidCommandFactory.CreateSetRegistryCommand(28688, disableValue);
+                    FluidCommand command = FluidCommandFactory.CreateSetRegistryCommand(RegistersId.SwitchPorta, disableValue);
                     await _fluidService.GenericCommandWithoutResponseAsync(command);
                     return true;
                 }, false);
@@ -438,17 +439,17 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                     // other id throws, which HandleException reports.
                     switch (item.Id)
                     {
-                        case 28674:
-                            idSp = 24585;
+                        case RegistersId.ModalitaEco:
+                            idSp = RegistersId.SetPointEco;
                             break;
-                        case 28675:
-                            idSp = 24587;
+                        case RegistersId.ModalitaS1:
+                            idSp = RegistersId.SetPoint1;
                             break;
-                        case 28676:
-                            idSp = 24588;
+                        case RegistersId.ModalitaS2:
+                            idSp = RegistersId.SetPoint2;
                             break;
-                        case 28677:
-                            idSp = 24589;
+                        case RegistersId.ModalitaS3:
+                            idSp = RegistersId.SetPoint3;
                             break;
                         default:
                             throw new NotSupportedException();
@@ -466,12 +467,12 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                     await _fluidService.GenericCommandWithoutResponseAsync(command);
                     await Task.Delay(_COMMAND_DELAY);
                     // Writes 0 for item 28674 and 3 for every other item.
-                    int isIndependenChannelVal = 0;
-                    if (item.Id != 28674)
+                    int isIndependentChannelVal = 0;
+                    if (item.Id != RegistersId.ModalitaEco)
                     {
-                        isIndependenChannelVal = 3;
+                        isIndependentChannelVal = 3;
                     }
-                    FluidCommand setRegCommand = FluidCommandFactory.CreateSetRegistryCommand(10304, isIndependenChannelVal);
+                    FluidCommand setRegCommand = FluidCommandFactory.CreateSetRegistryCommand(RegistersId.WorkaroundTermostato, isIndependentChannelVal);
                     await _fluidService.GenericCommandWithoutResponseAsync(setRegCommand);
                     await Task.Delay(_COMMAND_DELAY);
                     return true;
@@ -499,7 +500,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                 ValueItem vi = null;
                 switch (measure.Id)
                 {
-                    case 133:
+                    case SensorsId.UnitaMisura:
                         UnitTypeEnum unitType = default(UnitTypeEnum);
                         // Only 0 and 1 are mapped. Any other value leaves the enum default, which
                         // is then still applied to the items.
@@ -520,28 +521,28 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                             }
                         }
                         break;
-                    case 121:
-                        vi = Items.FirstOrDefault(t => t.Id == 28674);
+                    case SensorsId.SetPointEco:
+                        vi = Items.FirstOrDefault(t => t.Id == RegistersId.ModalitaEco);
                         // Measures arrive in tenths, so a raw 45 becomes 4.5.
                         vi.FloatValue = floatVal / 10;
                         break;
-                    case 122:
-                        vi = Items.FirstOrDefault(t => t.Id == 28675);
+                    case SensorsId.SetPoint1:
+                        vi = Items.FirstOrDefault(t => t.Id == RegistersId.ModalitaS1);
                         vi.FloatValue = floatVal / 10;
                         break;
 
-                    case 123:
-                        vi = Items.FirstOrDefault(t => t.Id == 28676);
+                    case SensorsId.SetPoint2:
+                        vi = Items.FirstOrDefault(t => t.Id == RegistersId.ModalitaS2);
                         vi.FloatValue = floatVal / 10;
                         break;
-                    case 124:
-                        vi = Items.FirstOrDefault(t => t.Id == 28677);
+                    case SensorsId.SetPoint3:
+                        vi = Items.FirstOrDefault(t => t.Id == RegistersId.ModalitaS3);
                         vi.FloatValue = floatVal / 10;
                         break;
 
 
-                    case 125:
-                        vi = Items.FirstOrDefault(t => t.Id == 28674);
+                    case SensorsId.ModalitaEco:
+                        vi = Items.FirstOrDefault(t => t.Id == RegistersId.ModalitaEco);
                         // A zero flag does not clear the selection. Only a non-zero flag moves it
                         // to this item.
                         if (floatVal != 0)
@@ -549,48 +550,48 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                             SelectedItem = vi;
                         }
                         break;
-                    case 126:
-                        vi = Items.FirstOrDefault(t => t.Id == 28675);
+                    case SensorsId.ModalitaS1:
+                        vi = Items.FirstOrDefault(t => t.Id == RegistersId.ModalitaS1);
                         if (floatVal != 0)
                         {
                             SelectedItem = vi;
                         }
                         break;
-                    case 127:
-                        vi = Items.FirstOrDefault(t => t.Id == 28676);
+                    case SensorsId.ModalitaS2:
+                        vi = Items.FirstOrDefault(t => t.Id == RegistersId.ModalitaS2);
                         if (floatVal != 0)
                         {
                             SelectedItem = vi;
                         }
                         break;
-                    case 128:
-                        vi = Items.FirstOrDefault(t => t.Id == 28677);
+                    case SensorsId.ModalitaS3:
+                        vi = Items.FirstOrDefault(t => t.Id == RegistersId.ModalitaS3);
                         if (floatVal != 0)
                         {
                             SelectedItem = vi;
                         }
                         break;
-                    case 119:
+                    case SensorsId.StatoBloccoFrigo:
                         // A confirmation re-enables the button and cancels its timeout. Any
                         // matching measure counts, not just one that follows a command.
-                        LockRefrigeratorChecked = floatVal != 0 ? true : false;
+                        LockRefrigeratorChecked = floatVal != 0;
                         LockRefrigeratorEnabled = true;
                         StopTimeoutLockRefrigerator();
                         break;
-                    case 106:
-                        DefrostChecked = floatVal != 0 ? true : false;
+                    case SensorsId.StatoSbrinamento:
+                        DefrostChecked = floatVal != 0;
                         DefrostEnabled = true;
                         StopTimeoutDefrost();
                         break;
-                    case 135:
-                        DisableDoorChecked = floatVal != 0 ? true : false;
+                    case SensorsId.StatoSwitchPorta:
+                        DisableDoorChecked = floatVal != 0;
                         DisableDoorEnabled = true;
                         StopTimeoutDisableDoor();
                         break;
 
-                    case 120:
+                    case SensorsId.ValoreSetPoint:
                         break;
-                    case 129:
+                    case SensorsId.CellId:
                         break;
                     case 130:
                         break;

@@ -6,6 +6,7 @@ using IT.Evvorix.GarbeVik.Presentation.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using IT.Evvorix.GarbeVik.Business.Constants;
 
 namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
 {
@@ -23,14 +24,14 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
         /// </summary>
         private List<ValueItem> _sensorValues = new List<ValueItem>
         {
-            new ValueItem(107, false),
-            new ValueItem(109, false),
-            new ValueItem(110, false),
-            new ValueItem(111, false),
-            new ValueItem(112, false),
-            new ValueItem(113, false),
-            new ValueItem(114, false),
-            new ValueItem(115, false),
+            new ValueItem(SensorsId.PorteLow, false),
+            new ValueItem(SensorsId.NumAutoDefrost, false),
+            new ValueItem(SensorsId.NumManualDefrost, false),
+            new ValueItem(SensorsId.TotalOnHours, false),
+            new ValueItem(SensorsId.CompressorHours, false),
+            new ValueItem(SensorsId.DefrostHours, false),
+            new ValueItem(SensorsId.FanHours, false),
+            new ValueItem(SensorsId.LightHours, false),
         };
         public List<ValueItem> SensorValues
         {
@@ -62,17 +63,17 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
             foreach (var measure in e.Snapshot)
             {
                 // Ids 107 and 108 are the low and high 16-bit halves of one door counter.
-                if (measure.Id == 107 || measure.Id == 108)
+                if (measure.Id == SensorsId.PorteLow || measure.Id == SensorsId.PorteHi)
                 {
-                    var value = (uint)0;
+                    uint value = 0;
                     switch (measure.Id)
                     {
-                        case 107:
+                        case SensorsId.PorteLow:
                             value = (uint)measure.AsFloat();
                             break;
-                        case 108:
+                        case SensorsId.PorteHi:
                             // The high half is shifted into bits 16 to 31, e.g. 3 becomes 196608.
-                            value = (uint)measure.AsFloat(); ;
+                            value = (uint)measure.AsFloat();
                             value <<= 16;
                             break;
                     }
@@ -85,7 +86,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                         _totDoor = _totDoor | value;
                         // Assumes id 107 is in SensorValues; removing it from the list makes this
                         // line throw.
-                        SensorValues.FirstOrDefault(t => t.Id == 107).FloatValue = _totDoor.Value;
+                        SensorValues.FirstOrDefault(t => t.Id == SensorsId.PorteLow).FloatValue = _totDoor.Value;
                         // Reset so the next reading starts a new pair.
                         _totDoor = null;
                     }

@@ -7,6 +7,7 @@ using IT.Evvorix.GarbeVik.Presentation.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using IT.Evvorix.GarbeVik.Business.Constants;
 
 namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
 {
@@ -85,10 +86,10 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
         /// unit.
         /// </summary>
         List<ValueItem> _sensorValues = new List<ValueItem>() {
-            new ValueItem(103,true, UnitTypeEnum.Unknown),
-            new ValueItem(120,true, UnitTypeEnum.Unknown),
-            new ValueItem(104,true, UnitTypeEnum.Unknown),
-            new ValueItem(105,false, UnitTypeEnum.Voltage)
+            new ValueItem(SensorsId.MisuraIngressoPr1,true, UnitTypeEnum.Unknown),
+            new ValueItem(SensorsId.ValoreSetPoint,true, UnitTypeEnum.Unknown),
+            new ValueItem(SensorsId.MisuraIngressoPr2,true, UnitTypeEnum.Unknown),
+            new ValueItem(SensorsId.MisuraTensione,false, UnitTypeEnum.Voltage)
         };
         public List<ValueItem> SensorValues
         {
@@ -146,7 +147,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                 {
                     // These temperatures arrive in tenths of a degree, e.g. a raw 235 is shown as
                     // 23.5.
-                    if (item.Id == 103 || item.Id == 104 || item.Id == 120)
+                    if (item.Id == SensorsId.MisuraIngressoPr1 || item.Id == SensorsId.MisuraIngressoPr2 || item.Id == SensorsId.ValoreSetPoint)
                         value = value / 10;
                     item.FloatValue = value;
                 }
@@ -154,19 +155,19 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                 // any nonzero value means on.
                 switch (measure.Id)
                 {
-                    case 118:
+                    case SensorsId.StatoLuce:
                         LightChecked = (value != 0);
                         break;
-                    case 106:
+                    case SensorsId.StatoSbrinamento:
                         DefrostChecked = (value != 0);
                         break;
-                    case 116:
+                    case SensorsId.StatoCompressore:
                         CompressorChecked = (value != 0);
                         break;
-                    case 117:
+                    case SensorsId.StatoEvaporatore:
                         EvaporatorChecked = (value != 0);
                         break;
-                    case 133: //Unit of measure
+                    case SensorsId.UnitaMisura: //Unit of measure
                         UnitTypeEnum unit = UnitTypeEnum.Unknown;
                         int unitCode = (int)value;
                         // Unit code 0 is Fahrenheit and 1 Celsius; any other code falls back to

@@ -6,6 +6,7 @@ using IT.Evvorix.GarbeVik.PlatOne.Entities;
 using IT.Evvorix.GarbeVik.Business.Enums;
 using IT.Evvorix.GarbeVik.Business.Models;
 using IT.Evvorix.GarbeVik.Business.Helpers;
+using IT.Evvorix.GarbeVik.Business.Constants;
 
 namespace IT.Evvorix.GarbeVik.Business.Services.States
 {
@@ -40,7 +41,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 		{
 			List<Measure> measures = new List<Measure>();
 			// The reading is a single value between 0 and 1 from Random.NextDouble, cast to float.
-			Measure m = new Measure(103, DateTime.UtcNow, (float)_rnd.NextDouble());
+			Measure m = new Measure(SensorsId.MisuraIngressoPr1, DateTime.UtcNow, (float)_rnd.NextDouble());
 			measures.Add(m);
 
 			RealtimeDataPayload response = new RealtimeDataPayload("DEV_ID", FridgeTypeEnum.Unknown, measures);
@@ -50,7 +51,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 		public override async Task GetHistoryActionAsync(IContext ctx, Guid aDeviceId)
 		{
 			List<Measure> measures = new List<Measure>();
-			Measure m = new Measure(103, DateTime.UtcNow, (float)_rnd.NextDouble());
+			Measure m = new Measure(SensorsId.MisuraIngressoPr1, DateTime.UtcNow, (float)_rnd.NextDouble());
 			measures.Add(m);
 
 			RealtimeDataPayload response = new RealtimeDataPayload("DEV_ID", FridgeTypeEnum.Unknown, measures);
