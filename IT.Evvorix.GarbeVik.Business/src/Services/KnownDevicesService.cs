@@ -87,7 +87,6 @@ namespace IT.Evvorix.GarbeVik.Business.Services
         {
             // The map is written to disk on every call, blocking until the save ends.
             _map[aDeviceId] = new Tuple<string, FridgeTypeEnum>(aName, aType);
-            var json = JsonConvert.SerializeObject(_map);
             AsyncContext.Run(async () =>
             {
                 await SaveMapAsync(_map).ConfigureAwait(false);

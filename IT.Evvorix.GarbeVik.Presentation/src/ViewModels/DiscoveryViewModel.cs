@@ -111,7 +111,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
         /// <summary>
         ///     Initializes a new instance of the <see cref="DiscoveryViewModel" /> class.
         /// </summary>
-        public DiscoveryViewModel(IUserDialogs dialogs, IFluidService aTioService) : base(dialogs)
+        public DiscoveryViewModel(IUserDialogs dialogs, IFluidService aFluidService) : base(dialogs)
         {
             // Applies to the shared adapter, so every scan in the app times out after 60000 ms (60
             // s), not just scans started here.
@@ -119,7 +119,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
             // Seeded from the current adapter state because StateChanged only reports later
             // transitions; without this the start check would see the default value.
             BluetoothStatus = CrossBluetoothLE.Current.State;
-            _fluidService = aTioService;
+            _fluidService = aFluidService;
             var ble = CrossBluetoothLE.Current;
             // Weak subscriptions let the long-lived BLE singleton not keep this view model alive;
             // strong += handlers would pin it for the app's lifetime.
@@ -308,15 +308,14 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
                 {
                     return;
                 }
-                var device = item;
                 // Steps must stay in this order: scanning is stopped before connecting, and the
                 // service is initialized only on a connected device.
                 await ShowLoadingForLongOperationAsync(async () =>
                 {
                     ScanInProgress = false;
                     await CrossBluetoothLE.Current.Adapter.StopScanningForDevicesAsync().ConfigureAwait(false);
-                    await CrossBluetoothLE.Current.Adapter.ConnectToDeviceAync(device).ConfigureAwait(false);
-                    await _fluidService.InitializeAsync(device).ConfigureAwait(false);
+                    await CrossBluetoothLE.Current.Adapter.ConnectToDeviceAync(item).ConfigureAwait(false);
+                    await _fluidService.InitializeAsync(item).ConfigureAwait(false);
                     return true;
                 }).ConfigureAwait(false);
                 // Navigation happens only if the connect and initialization both succeeded; any

@@ -90,7 +90,7 @@ namespace IT.Evvorix.TIOService.Services
                 // The prefixed array is always the full device size plus one, so the device reads
                 // the real length from byte 0 rather than from the array length.
                 _current = new byte[_remoteCharacteristicSize + 1];
-                _current[0] = (byte)writeCount;
+                _current[0] = writeCount;
                 Array.Copy(_data, _index, _current, 1, writeCount);
                 
             }

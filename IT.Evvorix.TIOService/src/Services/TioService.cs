@@ -170,7 +170,7 @@ namespace IT.Evvorix.TIOService.Services
                     byte[] value = e.Characteristic.Value;
                     int chunkSize = 0;
                     if (value != null && value.Length > 0)
-                        chunkSize = Math.Min((int)value[0], value.Length - 1);
+                        chunkSize = Math.Min(value[0], value.Length - 1);
                     data = new byte[chunkSize];
                     if (chunkSize > 0)
                         Array.Copy(value, 1, data, 0, chunkSize);                  
@@ -259,12 +259,10 @@ namespace IT.Evvorix.TIOService.Services
         /// </summary>
         public async Task SendDataAsync(byte[] data)
         {
-            int chunkId=0;
             // The chunk size is read once here, so an update arriving mid-send does not change
             // this message's framing.
             foreach (byte[] chunk in new ByteChunksCollection(data, _remoteCharacteristicSize))
             {
-                chunkId+= 1;
                 bool rv = await SendDataChunkAsync(chunk).ConfigureAwait(false);
                 if (!rv)
                     throw new Exception("Error Sending Data");

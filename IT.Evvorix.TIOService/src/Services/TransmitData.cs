@@ -86,7 +86,7 @@ namespace IT.Evvorix.TIOService.Services
                 // Padded to the full size plus one; byte 0 gives the real length, for example size
                 // 8 with 3 bytes left gives 03, three data bytes and five zeros.
                 returnValue = new byte[RemoteCharacteristicSize + 1];
-                returnValue[0] = (byte)writeCount;
+                returnValue[0] = writeCount;
                 Array.Copy(_data, _index, returnValue, 1, writeCount);
                 
             }

@@ -32,7 +32,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			await ctx.SendStartRealtimeUpdatesAsync().ConfigureAwait(false);
 
 			// Completes on the next state change, whether it is success, error or timeout.
-			var argsNewState = await changedStateTask;
+			await changedStateTask;
 		}
 
 		public override async Task GetHistoryActionAsync(IContext ctx, Guid aDeviceId)

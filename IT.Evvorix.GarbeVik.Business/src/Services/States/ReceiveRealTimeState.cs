@@ -39,7 +39,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 										ctx, "StateChanged");
 			await ctx.SendStopRealtimeUpdatesAsync().ConfigureAwait(false);
 
-			var argsNewState = await changedStateTask;
+			await changedStateTask;
 
 		}
 		public override void TryCompletePayload(IContext ctx)
