@@ -81,7 +81,7 @@ namespace IT.Evvorix.GarbeVik.Presentation.ViewModels
         {
             try
             {
-                bool r = await ShowLoadingForLongOperationAsync(async () =>
+                await ShowLoadingForLongOperationAsync(async () =>
                 {
                     var files = await _historyStorage.GetHistoryFilesAsync().ConfigureAwait(false);
                     // Refreshes the flag on every send attempt, so the dashboard reflects files

@@ -24,7 +24,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 		private IHistoryStorageService _historyStorage;
 
 		private bool _receivedLast;
-		private int _totChunksReceived;
+		private int _totBytesConsumed;
 
 		public ReceiveHistoryState(List<byte> data, string deviceId) : base(data)
 		{
@@ -54,7 +54,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 		public override void Enter(IContext ctx)
 		{
 			_receivedLast = false;
-			_totChunksReceived = 0;
+			_totBytesConsumed = 0;
 
 			// Blocks the caller until the file is created; a failure switches to the error state.
 			AsyncContext.Run(async () =>
@@ -139,9 +139,8 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			
 			var enumerator = collection.GetEnumerator() as MsgPackCollectionEnumerator;
 
-			int count = 0;
 			// Counted afresh for each pass, since the bytes of the last pass are already removed.
-			_totChunksReceived = 0;
+			_totBytesConsumed = 0;
 			while (enumerator.MoveNext() && !_receivedLast)
 			{
 				// An empty record marks the end of the history.
@@ -157,18 +156,18 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 					measures.Add(measure);
 				}
 				// Cumulative bytes consumed so far, not a per-record count.
-				_totChunksReceived = enumerator.ConsumedBytes;
+				_totBytesConsumed = enumerator.ConsumedBytes;
 			}
 			enumerator.Dispose();
 			// Nothing is removed or reported until at least one whole record has been decoded.
-			if (_totChunksReceived <= 0 && !_receivedLast)
+			if (_totBytesConsumed <= 0 && !_receivedLast)
 			{
 				return;
 			}
-			if (_totChunksReceived > 0)
+			if (_totBytesConsumed > 0)
 			{
 				// legge i byte che quindi setiamo off
-				_buffer.RemoveRange(0, _totChunksReceived);
+				_buffer.RemoveRange(0, _totBytesConsumed);
 			}
 
 
