@@ -10,16 +10,16 @@ namespace IT.Evvorix.GarbeVik.Business.Services.Payloads
 	/// </summary>
 	public class HistoryPayload : IPayload
 	{
-		public readonly string DeviceId;
+		public readonly string DeviceSerial;
 		public readonly IList<PlatOne.Entities.Measure> History;
 		public readonly Boolean IsLastPayload;
 
 		/// <summary>
 		/// The list is stored as given, not copied.
 		/// </summary>
-		public HistoryPayload(string deviceId, IList<Measure> history, Boolean lastPayload = false)
+		public HistoryPayload(string deviceSerial, IList<Measure> history, Boolean lastPayload = false)
 		{
-			DeviceId = deviceId;
+			DeviceSerial = deviceSerial;
 			History = history;
 			IsLastPayload = lastPayload;
 		}

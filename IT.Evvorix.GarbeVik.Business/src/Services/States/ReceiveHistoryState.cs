@@ -20,18 +20,18 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 		static readonly TimeSpan _DISCONNECT_TIMEOUT = TimeSpan.FromSeconds(30);
 
 		private IDisposable _timer;
-		private string _deviceId;
+		private string _deviceSerial;
 		private IHistoryStorageService _historyStorage;
 
 		private bool _receivedLast;
 		private int _totBytesConsumed;
 
-		public ReceiveHistoryState(List<byte> data, string deviceId) : base(data)
+		public ReceiveHistoryState(List<byte> data, string deviceSerial) : base(data)
 		{
 			// The storage service is resolved from the MvvmCross container when the state is
 			// built.
 			_historyStorage = MvvmCross.Platform.Mvx.Resolve<IHistoryStorageService>();
-			_deviceId = deviceId;
+			_deviceSerial = deviceSerial;
 		}
 
 		private void StartTimeoutTimer(IContext ctx)
@@ -61,7 +61,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			{
 				if (!_historyStorage.IsHistoryFileOpen)
 				{
-					bool createOk = await _historyStorage.CreateNewHistoryFileAsync(_deviceId).ConfigureAwait(false);
+					bool createOk = await _historyStorage.CreateNewHistoryFileAsync(_deviceSerial).ConfigureAwait(false);
 					if(!createOk)
 					{
 						Payload = new RawDataPayload(_buffer.ToArray());
@@ -171,7 +171,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			}
 
 
-			Payload = new HistoryPayload(_deviceId, measures, _receivedLast);
+			Payload = new HistoryPayload(_deviceSerial, measures, _receivedLast);
 			// Saved before being reported, and blocking, so listeners see data already written.
 			SaveHistoryData(measures, _receivedLast);
 			ctx.OnReceivedHistoryPayload(Payload as HistoryPayload);
@@ -219,7 +219,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 
 
 
-			Payload = new HistoryPayload(_deviceId, measures, _receivedLast);
+			Payload = new HistoryPayload(_deviceSerial, measures, _receivedLast);
 			SaveHistoryData(measures, _receivedLast);
 			ctx.OnReceivedHistoryPayload(Payload as HistoryPayload);
 

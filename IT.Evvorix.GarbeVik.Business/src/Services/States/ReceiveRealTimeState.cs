@@ -18,14 +18,14 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 	/// </summary>
 	public class ReceiveRealTimeState : AbstractState
 	{
-		private readonly string _deviceId;
+		private readonly string _deviceSerial;
 		private readonly FridgeTypeEnum _type;
 
 		private MsgPack.Serialization.MessagePackSerializer _msgPackDeserializer = MsgPack.Serialization.SerializationContext.Default.GetSerializer<Dictionary<string, object>>();
 
-		public ReceiveRealTimeState(List<byte> data, string deviceId, FridgeTypeEnum type) : base(data)
+		public ReceiveRealTimeState(List<byte> data, string deviceSerial, FridgeTypeEnum type) : base(data)
 		{
-			_deviceId = deviceId;
+			_deviceSerial = deviceSerial;
 			_type = type;
 		}
 
@@ -75,7 +75,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			_buffer.RemoveRange(0, readChunksLen);
 
 
-			Payload = new RealtimeDataPayload(_deviceId, _type, measures);
+			Payload = new RealtimeDataPayload(_deviceSerial, _type, measures);
 			ctx.OnReceivedRealTimePayload(Payload as RealtimeDataPayload);
 		}
 
@@ -105,7 +105,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			_buffer.RemoveRange(0, readChunksLen);
 
 
-			Payload = new RealtimeDataPayload(_deviceId, _type, measures);
+			Payload = new RealtimeDataPayload(_deviceSerial, _type, measures);
 			ctx.OnReceivedRealTimePayload(Payload as RealtimeDataPayload);
 		}
 

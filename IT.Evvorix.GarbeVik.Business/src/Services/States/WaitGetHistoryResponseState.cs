@@ -35,7 +35,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			switch (resp)
 			{
 				case OK_RESPONSE:
-					// A bare "OK" carries no device id, which the download needs.
+					// A bare "OK" carries no device serial, which the download needs.
 					if (args.Length < 2)
 					{
 						ctx.ChangeState(new ProtocolErrorState(Payload as RawDataPayload, _buffer));
@@ -54,7 +54,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 					return;
 			}
 
-			var strDeviceId = args[1];
+			var strDeviceSerial = args[1];
 			var type = FridgeTypeEnum.Unknown;
 			if(args.Length >= 3)
 			{
@@ -64,7 +64,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			}
 			// The same buffer goes to the download state, so binary data arriving right after the
 			// reply line is not lost.
-			ctx.ChangeState(new ReceiveHistoryState(_buffer, strDeviceId));
+			ctx.ChangeState(new ReceiveHistoryState(_buffer, strDeviceSerial));
 		}
 
 

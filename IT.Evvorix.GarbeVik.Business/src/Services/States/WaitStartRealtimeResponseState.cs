@@ -27,7 +27,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			var resp = args[0];
 			switch (resp)
 			{
-				// A start reply needs the device id as its second tab-separated field, e.g.
+				// A start reply needs the device serial as its second tab-separated field, e.g.
 				// "OK\tABC\t1\r\n".
 				case OK_RESPONSE:
 					if (args.Length < 2)
@@ -48,7 +48,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 					return;
 			}
 
-			var strDeviceId = args[1];
+			var strDeviceSerial = args[1];
 			var type = FridgeTypeEnum.Unknown;
 			if(args.Length >= 3)
 			{
@@ -57,7 +57,7 @@ namespace IT.Evvorix.GarbeVik.Business.Services.States
 			}
 			// Bytes after the reply stay in the shared buffer and are read as the first
 			// measurements.
-			ctx.ChangeState(new ReceiveRealTimeState(_buffer, strDeviceId, type));
+			ctx.ChangeState(new ReceiveRealTimeState(_buffer, strDeviceSerial, type));
 		}
 	}
 }
