@@ -83,16 +83,16 @@ namespace IT.Evvorix.GarbeVik.Business.Services
             return _map[aDeviceId];
         }
 
-        public void SetDeviceInfo(Guid aDeviceId, string aName, FridgeTypeEnum aType)
+        public void SetDeviceInfo(Guid aDeviceId, string aSerial, FridgeTypeEnum aType)
         {
             // The map is written to disk on every call, blocking until the save ends.
-            _map[aDeviceId] = new Tuple<string, FridgeTypeEnum>(aName, aType);
+            _map[aDeviceId] = new Tuple<string, FridgeTypeEnum>(aSerial, aType);
             AsyncContext.Run(async () =>
             {
                 await SaveMapAsync(_map).ConfigureAwait(false);
             });
 
-            var args = new DeviceInfoArgs(aDeviceId, aName, aType);
+            var args = new DeviceInfoArgs(aDeviceId, aSerial, aType);
             // Listeners are notified only after the save returns.
             DeviceInfoUpdated?.Invoke(this, args);
         }
