@@ -1,5 +1,6 @@
-// The console host: it does the part of the Android host (SplashScreen and Setup in IT.Evvorix.GarbeVik.GUI) that a
-// console can hold, so that the app's own classes start and every screen's job can be run.
+// The console host: it does the part of the Android host (SplashScreen and Setup in
+// IT.Evvorix.GarbeVik.GUI) that a console can hold, so that the app's own classes start and every
+// screen's job can be run.
 // Usage: ConsoleHost [controllers.json]; then type a command name per line (see README.md).
 using System;
 using System.Collections;
